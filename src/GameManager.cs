@@ -187,8 +187,8 @@ public class GameManager : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		// GetKey fires every frame while R is held, so a held key keeps resetting.
-		if (Input.GetKey(KeyCode.R)) 
+		// One press of R is one reset, however long it is held.
+		if (Input.GetKeyDown(KeyCode.R)) 
 		{
 			ResetGame();
 		}

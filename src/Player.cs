@@ -104,8 +104,8 @@ public class Player : MonoBehaviour
 			yield return null;
 		}
 
-		// Together with OnEnable this can subscribe twice, and then RestartPlayer runs twice per
-		// reset.
+		// OnEnable may have subscribed already; removing first keeps one subscription.
+		GameManager.instance.GameRestarter -= RestartPlayer;
 		GameManager.instance.GameRestarter += RestartPlayer;
 
 		initialPosition = transform.position;
@@ -262,12 +262,12 @@ public class Player : MonoBehaviour
 		GameManager.instance.PlaySound(GameManager.Sounds.hitwall);
 		currHitPoints -= damage;
 
-		// Reaching exactly 0 does not call Lose; only going below 0 does.
-		if (currHitPoints < 0)
+		// At no health the player loses.
+		if (currHitPoints <= 0)
 		{
 			currHitPoints = 0;
-			// Lose runs every hit while health is below 0; isInit only stops input, so a later hit
-			// could report the player done again.
+			// Lose runs every hit at no health; isInit only stops input, so a later hit could report
+			// the player done again.
 			Lose();
 		}
 
@@ -285,10 +285,9 @@ public class Player : MonoBehaviour
 	{
 		currHitPoints += health;
 
-		// Capped at 100 rather than hitPoints, so a different max health is not respected.
-		if (currHitPoints > 100)
+		if (currHitPoints > hitPoints)
 		{
-			currHitPoints = 100;
+			currHitPoints = hitPoints;
 		}
 
 		hitPointsBar.fillAmount = currHitPoints / hitPoints;
