@@ -92,7 +92,8 @@ public static class Program
 			{
 				continue;
 			}
-			while (Time.realtimeSinceStartup < float.Parse(words[0]))
+			float at = float.Parse(words[0]);
+			while (Time.realtimeSinceStartup < at)
 			{
 				Engine.Frame();
 			}

@@ -188,9 +188,9 @@ public class GameTests
 	{
 		Program.Play("0.1 press Space", "0.5 press RightArrow", "5 release Space", "5 release RightArrow", "5.5");
 		Player(0).AddPulseBomb();
-		foreach (var player in game.players)
+		for (int i = 0; i < 3; i++)
 		{
-			player.GetComponent<Player>().GetHit(200);
+			Player(i).GetHit(200);
 		}
 		Assert.NotEmpty(game.path.transform.Cast<Transform>());
 		Program.Play("7 press R");
