@@ -148,6 +148,9 @@ public class GameManager : MonoBehaviour
 
 		playerList.Remove(player);
 
+		// Played before the winner is announced, so that the win sound cuts it off and is heard.
+		PlaySound(Sounds.die);
+
 		// The winner is the last player removed, so its own survival time is shown too.
 		if (playerList.Count == 0)
 		{
@@ -157,8 +160,6 @@ public class GameManager : MonoBehaviour
 		playerTimes[playerID].gameObject.SetActive(true);
 		// Shows the elapsed round time when this player dropped out.
 		playerTimes[playerID].text = string.Empty + currTime;
-		
-		PlaySound(Sounds.die);
 	}
 
 	void Start() 

@@ -72,6 +72,13 @@ public class Player : MonoBehaviour
 	{
 		Debug.Log("player reset");
 
+		// A shrink still running from a loss would scale the player down again.
+		if (crtShrink != null)
+		{
+			StopCoroutine(crtShrink);
+			crtShrink = null;
+		}
+
 		transform.position = initialPosition;
 		transform.localScale = initialScale;
 

@@ -116,6 +116,7 @@ public class GameTests
 		Player(1).GetHit(200);
 		Assert.Equal("Congratulations Hops wins!", game.winText.text);
 		Assert.Equal(1, Lines("sound win"));
+		Assert.Same(game.soundWin, game.GetComponent<AudioSource>().clip);   // not cut off by the die sound
 		string stopped = game.timer.text;
 		Program.Play("1");
 		Assert.Equal(stopped, game.timer.text);
