@@ -39,9 +39,9 @@ public static class Program
 
 		string[] names = { "Foxy", "Hops", "Ping" };
 		Color[] colours = { new Color(1, 0.5f, 0), new Color(0.2f, 0.8f, 0.2f), new Color(0.3f, 0.5f, 1) };
-		manager.players = new Transform[3];
-		manager.playerTimes = new Text[3];
-		for (int i = 0; i < 3; i++)
+		manager.players = new Transform[names.Length];
+		manager.playerTimes = new Text[names.Length];
+		for (int i = 0; i < names.Length; i++)
 		{
 			manager.playerTimes[i] = Child(names[i] + " time", canvas).AddComponent<Text>();
 			manager.playerTimes[i].gameObject.SetActive(false);
