@@ -73,7 +73,7 @@ namespace UnityEngine
 		/// <summary>Goes from 0 up to length and back down, over and over.</summary>
 		public static float PingPong(float t, float length)
 		{
-			float cycle = t - (float)System.Math.Floor(t / (length * 2)) * length * 2;
+			float cycle = t - Floor(t / (length * 2)) * length * 2;
 			return length - System.Math.Abs(cycle - length);
 		}
 	}
