@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The jobs of shared/design.md, each through the scene that the example builds and the frames it
+/// The game's jobs, each through the scene that the example builds and the frames it
 /// runs, then the faults that they rest on. The engine's state is static, so each test starts from
 /// a clear engine.
 /// </summary>
@@ -189,13 +189,13 @@ public class GameTests
 	{
 		Program.Play("0.1 press Space", "0.5 press RightArrow", "5 release Space", "5 release RightArrow", "5.5");
 		Player(0).AddPulseBomb();
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < game.players.Length; i++)
 		{
 			Player(i).GetHit(200);
 		}
 		Assert.NotEmpty(game.path.transform.Cast<Transform>());
 		Program.Play("7 press R");
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < game.players.Length; i++)
 		{
 			var player = Player(i);
 			Assert.Equal(new Vector3(2 * i - 2, 0, 0), player.transform.position);
